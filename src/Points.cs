@@ -1,0 +1,11 @@
+using TMPro;
+using UnityEngine;
+
+public class Points : MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI pointsText;
+    private void Update()
+    {
+        pointsText.text = DataManager.Instance.PlayerData.points.ToString();
+    }
+}
