@@ -54,6 +54,7 @@ public class MapGenerator : MonoBehaviour {
 
         display.DrawMesh(MeshGenerator.GenerateMesh(data, scale, tileAmount, wallHeight));
         PortalSpawner.SpawnPortals(data);
+        MeshGenerated?.Invoke(data, levelNumber);
     }
 
     private MapData GenerateMapData(LevelType type) {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Aoe : MonoBehaviour
+{
+    public float damage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DamageInfo : MonoBehaviour
+{
+    public float damage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DropSplash : MonoBehaviour
+{
+    public float damage;
+}
