@@ -38,6 +38,13 @@ public static class Program
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         PlayerInput input = Object.FindAnyObjectByType<PlayerInput>();
+        try { return Run(words, input); }
+        catch (FormatException) { Console.WriteLine($"No such command: {line.Trim()}."); }
+        return true;
+    }
+
+    static bool Run(string[] words, PlayerInput input)
+    {
         switch (words[0])
         {
             case "quit":
@@ -64,7 +71,7 @@ public static class Program
                 Click(words[1], words[2], words.Skip(3).ToArray());
                 break;
             default:
-                Console.WriteLine($"No such command: {line.Trim()}.");
+                Console.WriteLine($"No such command: {string.Join(' ', words)}.");
                 break;
         }
         return !Application.quitRequested;

@@ -245,5 +245,7 @@ public class JobTests
         Texture2D texture = view.GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
         Assert.Equal(50, texture.width);
         Assert.Equal(new Vector3(50, 1, 50), view.localScale);
+        Assert.Equal(Color.black, texture.GetPixel(0, 0));
+        Assert.Contains(Enumerable.Range(0, 50), x => texture.GetPixel(x, 25).r > 0);
     }
 }

@@ -3,22 +3,30 @@ using UnityEngine;
 
 public class RuleTests
 {
-    static List<int> Regions(int[,] m, int type, int b)
+    // Sizes of the 4-connected regions of one tile type inside the border.
+    static List<int> Regions(int[,] map, int type, int border)
     {
-        int w = m.GetLength(0), h = m.GetLength(1);
-        var seen = new bool[w, h];
+        int width = map.GetLength(0), height = map.GetLength(1);
+        var seen = new bool[width, height];
         var sizes = new List<int>();
-        bool Open(int x, int y) => x > b && y > b && x < w - b && y < h - b && m[x, y] == type && !seen[x, y];
-        for (int x = 0; x < w; x++) for (int y = 0; y < h; y++) if (Open(x, y))
-        {
-            var q = new Queue<(int, int)>([(x, y)]);
-            seen[x, y] = true;
-            int n = 0;
-            while (q.TryDequeue(out var t) && ++n > 0)
-                foreach (var (i, j) in new[] { (t.Item1 + 1, t.Item2), (t.Item1 - 1, t.Item2), (t.Item1, t.Item2 + 1), (t.Item1, t.Item2 - 1) })
-                    if (Open(i, j)) { seen[i, j] = true; q.Enqueue((i, j)); }
-            sizes.Add(n);
-        }
+        bool Open(int x, int y) => x > border && y > border && x < width - border && y < height - border && map[x, y] == type && !seen[x, y];
+        for (int x = 0; x < width; x++)
+            for (int y = 0; y < height; y++)
+            {
+                if (!Open(x, y)) continue;
+                var open = new Stack<(int, int)>();
+                open.Push((x, y));
+                seen[x, y] = true;
+                int size = 0;
+                while (open.TryPop(out var tile))
+                {
+                    size++;
+                    var (tx, ty) = tile;
+                    foreach (var (nx, ny) in new[] { (tx + 1, ty), (tx - 1, ty), (tx, ty + 1), (tx, ty - 1) })
+                        if (Open(nx, ny)) { seen[nx, ny] = true; open.Push((nx, ny)); }
+                }
+                sizes.Add(size);
+            }
         return sizes;
     }
 

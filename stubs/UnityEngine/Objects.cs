@@ -39,14 +39,12 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                if (c is MonoBehaviour mb && mb.enabled && c.gameObject.activeInHierarchy) Engine.Send(mb, "OnDisable");
+                if (c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Engine.Send(mb, "OnDisable");
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
             }
             else obj.destroyed = true;
         }
-
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, true);
 
         // Clones the object with its children and components; references into the original's own
         // hierarchy point at the copy's. Prefabs here are inactive templates: the clone comes out active.
@@ -66,8 +64,8 @@ namespace UnityEngine
                         }
             copy.name = source.name + "(Clone)";
             copy.transform.SetParent(parent, worldPositionStays);
-            copy.SetActive(true);
-            if (copy.activeInHierarchy) Engine.SetActiveTree(copy, true);
+            if (!copy.activeSelf) copy.SetActive(true);
+            else if (copy.activeInHierarchy) Engine.SetActiveTree(copy, true);
             return (T)map[original];
         }
 
@@ -157,7 +155,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Component
     {
-        public bool enabled = true;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
     }
 

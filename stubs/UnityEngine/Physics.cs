@@ -11,11 +11,10 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
+        FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112
     }
 
-    public enum PhysicMaterialCombine { Average, Minimum }
+    public enum PhysicMaterialCombine { Minimum = 2 }
 
     public class PhysicMaterial : Object
     {
@@ -27,7 +26,7 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public float mass = 1, drag;
-        public bool useGravity = true, isKinematic;
+        public bool useGravity = true;
         public RigidbodyConstraints constraints;
         Vector3 force;
 
@@ -39,7 +38,6 @@ namespace UnityEngine
             Vector3 v = velocity + (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
             force = Vector3.zero;
             v *= Mathf.Clamp01(1 - drag * dt);
-            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
             if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
             if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
             float distance = v.magnitude * dt;
@@ -62,7 +60,6 @@ namespace UnityEngine
             foreach (var mesh in Physics.Colliders().OfType<MeshCollider>().Where(m => !m.isTrigger))
             {
                 Vector3 push = mesh.PushOut(own.Bounds);
-                if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) push.x = 0;
                 if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) push.y = 0;
                 if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) push.z = 0;
                 transform.position += push;
@@ -275,7 +272,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             foreach (var rb in GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
-                if (!rb.isKinematic && !rb.destroyed) rb.Step(dt);
+                if (!rb.destroyed) rb.Step(dt);
 
             Collider[] colliders = Colliders();
             var bounds = colliders.ToDictionary(c => c, c => c.Bounds);
