@@ -37,9 +37,7 @@ namespace UnityEngine
         {
             Vector3 v = velocity + (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
             force = Vector3.zero;
-            v *= Mathf.Clamp01(1 - drag * dt);
-            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
-            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+            v = Free(v * Mathf.Clamp01(1 - drag * dt));
             float distance = v.magnitude * dt;
             Collider own = gameObject.GetComponents<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger);
             if (distance > 0)
@@ -58,12 +56,15 @@ namespace UnityEngine
             if (own == null) return;
             // Pushed out of the meshes it is in, to their front, on the axes it may move along.
             foreach (var mesh in Physics.Colliders().OfType<MeshCollider>().Where(m => !m.isTrigger))
-            {
-                Vector3 push = mesh.PushOut(own.Bounds);
-                if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) push.y = 0;
-                if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) push.z = 0;
-                transform.position += push;
-            }
+                transform.position += Free(mesh.PushOut(own.Bounds));
+        }
+
+        // The vector with the axes that the constraints freeze left out.
+        Vector3 Free(Vector3 v)
+        {
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+            return v;
         }
     }
 
