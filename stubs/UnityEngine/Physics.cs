@@ -172,16 +172,6 @@ namespace UnityEngine
             }
         }
 
-        internal override (Vector3 min, Vector3 max) Bounds
-        {
-            get
-            {
-                if (sharedMesh == null || sharedMesh.vertices.Length == 0) return (Vector3.zero, Vector3.zero);
-                Vector3[] v = World;
-                return (new Vector3(v.Min(p => p.x), v.Min(p => p.y), v.Min(p => p.z)), new Vector3(v.Max(p => p.x), v.Max(p => p.y), v.Max(p => p.z)));
-            }
-        }
-
         IEnumerable<(Vector3 a, Vector3 b, Vector3 c)> Triangles()
         {
             if (sharedMesh == null) yield break;
@@ -276,7 +266,7 @@ namespace UnityEngine
                 if (!rb.destroyed) rb.Step(dt);
 
             Collider[] colliders = Colliders();
-            var bounds = colliders.ToDictionary(c => c, c => c.Bounds);
+            var bounds = colliders.Where(c => c is not MeshCollider).ToDictionary(c => c, c => c.Bounds);
             var now = new List<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
                 for (int j = i + 1; j < colliders.Length; j++)
