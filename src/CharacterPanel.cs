@@ -6,6 +6,7 @@ public class CharacterPanel : MonoBehaviour
 {
     private PlayerInput playerInput;
     private InputAction openCharacterPanel;
+    private System.Action<InputAction.CallbackContext> onOpenCharacterPanel;
 
     [SerializeField] private GameObject characterPanel;
 
@@ -26,12 +27,17 @@ public class CharacterPanel : MonoBehaviour
 
     private void Start()
     {
-        openCharacterPanel.performed += _ =>
+        openCharacterPanel.performed += onOpenCharacterPanel = _ =>
         {
             characterPanel.SetActive(!characterPanel.activeSelf);
             UpdateCharacterPanel();
             GetComponent<WeaponPanel>().RefreshWeaponPanel();
         };
+    }
+
+    private void OnDestroy()
+    {
+        openCharacterPanel.performed -= onOpenCharacterPanel;
     }
 
     private void UpdateCharacterPanel()

@@ -5,6 +5,7 @@ using UnityEngine.InputSystem;
 public class FlipManager : MonoBehaviour {
     private PlayerInput playerInput;
     private InputAction perspectiveAction;
+    private Action<InputAction.CallbackContext> onPerspective;
 
     [SerializeField] private GameObject map;
 
@@ -24,8 +25,12 @@ public class FlipManager : MonoBehaviour {
         perspectiveAction.Disable();
     }
 
+    private void OnDestroy() {
+        perspectiveAction.performed -= onPerspective;
+    }
+
     private void Start() {
-        perspectiveAction.performed += _ => Flip();
+        perspectiveAction.performed += onPerspective = _ => Flip();
     }
 
     public static void Flip() {

@@ -9,6 +9,7 @@ public class PauseMenu : MonoBehaviour
 
     [SerializeField] private GameObject pauseScreen;
     private bool paused = false;
+    private System.Action<InputAction.CallbackContext> onPause;
     private void Awake()
     {
         playerInput = GetComponent<PlayerInput>();
@@ -25,9 +26,14 @@ public class PauseMenu : MonoBehaviour
         pause.Disable();
     }
 
+    private void OnDestroy()
+    {
+        pause.performed -= onPause;
+    }
+
     private void Start()
     {
-        pause.performed += _ => 
+        pause.performed += onPause = _ => 
         {
             if(GameOverManager.gameOver) return;
 

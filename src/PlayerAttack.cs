@@ -6,6 +6,7 @@ public class PlayerAttack : MonoBehaviour
 {
     private PlayerInput playerInput;
     private InputAction attack;
+    private System.Action<InputAction.CallbackContext> onAttack;
 
     [SerializeField] private GameObject projectilePrefab;
     [SerializeField] private PrimaryStats primaryItem;
@@ -30,11 +31,16 @@ public class PlayerAttack : MonoBehaviour
     {
         attack.Disable();
     }
+
+    private void OnDestroy()
+    {
+        attack.performed -= onAttack;
+    }
     
     private void Start()
     {
         maxBufferSize = (int)Mathf.Min(1 + primaryItem.attackSpeed / 2, 5);
-        attack.performed += _ =>
+        attack.performed += onAttack = _ =>
         {
             if (CanAttack())
             {

@@ -10,6 +10,7 @@ public class PlayerController : MonoBehaviour
     private InputAction mousePosition;
     private InputAction levitate;
     private InputAction jump;
+    private Action<InputAction.CallbackContext> onLevitate, onLevitateCanceled, onJump;
 
     private Rigidbody rb;
     private Animator animator;
@@ -52,22 +53,29 @@ public class PlayerController : MonoBehaviour
         jump.Disable();
     }
 
+    private void OnDestroy()
+    {
+        levitate.performed -= onLevitate;
+        levitate.canceled -= onLevitateCanceled;
+        jump.performed -= onJump;
+    }
+
     private void Start()
     {
         rb = GetComponent<Rigidbody>();
         animator = GetComponent<Animator>();
         
-        levitate.performed += _ =>
+        levitate.performed += onLevitate = _ =>
         {
             applyLevitation = true;
 
         };
-        levitate.canceled += _ =>
+        levitate.canceled += onLevitateCanceled = _ =>
         {
             applyLevitation = false;
         };
 
-        jump.performed += _ => { jumpBuffer = 10; };
+        jump.performed += onJump = _ => { jumpBuffer = 10; };
     }
 
     private void FixedUpdate()

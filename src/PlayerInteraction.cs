@@ -38,6 +38,12 @@ public class PlayerInteraction : MonoBehaviour
         drop.Disable();
     }
 
+    private void OnDestroy()
+    {
+        interact.performed -= Interact;
+        drop.performed -= DropPrimary;
+    }
+
     private void Start()
     {
         primaryItem.hasWeapon = false;

@@ -12,8 +12,6 @@ public class RangedEnemy : EnemyControllerBase {
             ? projectileSpawner_2.position
             : projectileSpawner_1.position;
 
-        projectile.transform.position = projectileSpawner_1.position;
-
         projectile.GetComponent<EnemyProjectile>().stats = enemyStats;
 
         Vector3 direction = enemyStats.projectileSpeed * LevelManager.EnemyProjectileSpeed * Utils.Direction(projectile.transform.position, player.position);

@@ -8,6 +8,7 @@ public class UpgradeMenu : MonoBehaviour
 {
     private PlayerInput playerInput;
     private InputAction pause;
+    private System.Action<InputAction.CallbackContext> onPause;
 
     [SerializeField] private GameObject upgradeMenu;
 
@@ -62,9 +63,14 @@ public class UpgradeMenu : MonoBehaviour
         pause.Disable();
     }
 
+    private void OnDestroy()
+    {
+        pause.performed -= onPause;
+    }
+
     private void Start()
     {
-        pause.performed += _ => 
+        pause.performed += onPause = _ => 
         {
             upgradeMenu.SetActive(false);
         };

@@ -58,6 +58,8 @@ public class JobTests
         string closed = Game.Play("press Stats", "show");
         Assert.DoesNotContain("panel Character", closed);
         Assert.DoesNotContain("panel Weapon", closed);
+        Game.Level(); // a scene later the same key opens the panel
+        Assert.Contains("panel Character", Game.Play("press Stats", "show"));
     }
 
     [Fact]
@@ -76,7 +78,7 @@ public class JobTests
     [Fact]
     public void TavernPortalEntersARun()
     {
-        string log = Game.Tavern() + Game.Play("press Movement -1 0", "tick 100", "tick 5", "show");
+        string log = Game.Tavern() + Game.Play("press Movement -1 0", "tick 70", "release Movement", "tick 5", "show");
         Assert.Contains("Changing scene ... (Level)", log);
         Assert.Contains("Generating map ... (level: 1)", log);
         Assert.Contains("scene: Level", log);
@@ -108,6 +110,10 @@ public class JobTests
         Assert.True(FlipManager.flipped);
         Assert.Equal(1, Game.Player.position.z, 2);
         Assert.True(Quaternion.Angle(Quaternion.Euler(-90, 0, 0), Game.Find<MapGenerator>().transform.rotation) < 1);
+        EnemyControllerBase enemy = Game.Enemies[0];
+        enemy.HitPlayer(); // in the side view an enemy shoots from its second spawner
+        GameObject shot = Engine.Objects.Last(g => g.GetComponent<EnemyProjectile>() != null);
+        Assert.True(Vector3.Distance(enemy.transform.Find("Spawner_2").position, shot.transform.position) < 1e-3f);
         Game.Play("press Perspective", "tick 10");
         Assert.False(FlipManager.flipped);
         Assert.Equal(-5, Game.Player.position.y, 2);

@@ -6,8 +6,8 @@ namespace UnityEngine.InputSystem
 {
     public class PlayerInput : Component
     {
-        InputActionAsset asset;
-        public InputActionAsset actions => asset ??= new InputActionAsset();
+        // The project's actions asset, which every scene's PlayerInput shares.
+        public InputActionAsset actions { get; set; }
     }
 
     public class InputActionAsset

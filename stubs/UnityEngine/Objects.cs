@@ -107,6 +107,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            if (destroyed) throw new InvalidOperationException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
             if (value == active) return;
             bool was = activeInHierarchy;
             active = value;
