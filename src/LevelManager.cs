@@ -4,7 +4,7 @@ public class LevelManager : MonoBehaviour {
     [SerializeField] private LevelBuffs _levelBuffs;
     private static LevelBuffs levelBuffs;
 
-    public static bool IsBossRoom => levelNumber % 5 != 0;
+    public static bool IsNormalRoom => levelNumber % 5 != 0;
 
     public static int levelNumber = 0;
 

@@ -48,7 +48,7 @@ public class MapGenerator : MonoBehaviour {
         Debug.Log("Generating map ... (level: " + levelNumber + ")");
 
         MapDisplay display = GetComponent<MapDisplay>();
-        MapData data = GenerateMapData(LevelManager.IsBossRoom ? 
+        MapData data = GenerateMapData(LevelManager.IsNormalRoom ? 
             LevelType.Normal : 
             LevelType.Boss);
 

@@ -34,7 +34,7 @@ public class ObjectSpawner : MonoBehaviour {
             }
         }
 
-        foreach(GameObject prefab in LevelManager.IsBossRoom ? prefabs : new[] { bossPrefab }) {
+        foreach(GameObject prefab in LevelManager.IsNormalRoom ? prefabs : new[] { bossPrefab }) {
             int index = Random.Range(0, free.Count);
             GameObject clone = Instantiate(prefab, transform, true);
             clone.transform.position = free[index];
