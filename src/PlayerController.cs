@@ -108,15 +108,15 @@ public class PlayerController : MonoBehaviour
         
         if(DataManager.Instance.PlayerData == null)
             return;
-        var bufMove = DataManager.Instance.PlayerData.movement;
+        var movementSpeed = DataManager.Instance.PlayerData.movement;
         if (FlipManager.flipped == false)
         {
-            rb.AddForce(bufMove * forceAmount * (Vector3.right * xAxis + Vector3.forward * zAxis).normalized,
+            rb.AddForce(movementSpeed * forceAmount * (Vector3.right * xAxis + Vector3.forward * zAxis).normalized,
                 forceType);
         }
         else
         {
-            rb.AddForce(bufMove * forceAmount * (Vector3.right * xAxis).normalized, forceType);
+            rb.AddForce(movementSpeed * forceAmount * (Vector3.right * xAxis).normalized, forceType);
 
             if (applyLevitation)
             {
@@ -124,7 +124,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                if ((!IsGrounded() || !(Math.Abs(moveDirection.ReadValue<Vector2>().x) > 0.1f)))
+                if (!IsGrounded() || !(Math.Abs(moveDirection.ReadValue<Vector2>().x) > 0.1f))
                 {
                     rb.AddForce(190f * Vector3.down, ForceMode.Force);
                 }
@@ -169,8 +169,8 @@ public class PlayerController : MonoBehaviour
         var camera = FindObjectOfType<Camera>();
 
         var mouseScreenPosition = mousePosition.ReadValue<Vector2>();
-        var ray = camera.ScreenToWorldPoint(new Vector3(mouseScreenPosition.x, mouseScreenPosition.y, camera.nearClipPlane));
-        if (!Physics.Raycast(new Ray(camera.transform.position, Utils.Direction(camera.transform.position, ray)),
+        var mouseWorldPosition = camera.ScreenToWorldPoint(new Vector3(mouseScreenPosition.x, mouseScreenPosition.y, camera.nearClipPlane));
+        if (!Physics.Raycast(new Ray(camera.transform.position, Utils.Direction(camera.transform.position, mouseWorldPosition)),
                 out var hit, Mathf.Infinity, floorMask))
         {
             return Vector3.one;
@@ -251,8 +251,8 @@ public class PlayerController : MonoBehaviour
             return Vector2.zero;
         }
         var currentDegrees = Mathf.Atan2(transform.forward.x, transform.forward.z) * Mathf.Rad2Deg;
-        var targetDegrees = Quaternion.Euler(0, -currentDegrees, 0) * rb.velocity;
-        return new Vector2(targetDegrees.x, targetDegrees.z).normalized;
+        var localVelocity = Quaternion.Euler(0, -currentDegrees, 0) * rb.velocity;
+        return new Vector2(localVelocity.x, localVelocity.z).normalized;
     }
 
 
