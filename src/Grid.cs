@@ -110,7 +110,7 @@ public class Grid : MonoBehaviour
                 
                 if (Utils.IsValidIndex2D(grid, new Vector2Int(nextX, nextY)))
                 {
-                    neighbours.Add(grid[centerNode.gridPosition.x + x, centerNode.gridPosition.y + y]);
+                    neighbours.Add(grid[nextX, nextY]);
                 }
             }
         }

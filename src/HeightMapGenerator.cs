@@ -15,7 +15,7 @@ public static class HeightMapGenerator {
         public Room() { }
         public Room(List<Tile> tiles) {
             this.tiles       = tiles;
-            this.controlTile = tiles[(int)(tiles.Count / 2.0f)];
+            this.controlTile = tiles[tiles.Count / 2];
             this.size        = tiles.Count;
         }
 

@@ -81,10 +81,9 @@ public class PlayerHit : MonoBehaviour
         {
 
             Boss bossStats = other.gameObject.GetComponent<Boss>();
-            string bossName = other.gameObject.GetComponent<Boss>().bossName;
             var direction = Utils.Direction2D(other.transform.position, transform.position);
 
-            var hitInfo = new HitInfo(bossStats.damage3, bossName, AttackerType.Boss, direction);
+            var hitInfo = new HitInfo(bossStats.damage3, bossStats.bossName, AttackerType.Boss, direction);
 
             GetHit(hitInfo);
         }

@@ -232,7 +232,7 @@ public class UpgradeMenu : MonoBehaviour
         public Cost(UpgradeMenu menu, DataManager manager)
         {
             this.menu = menu;
-            this.manager = DataManager.Instance;
+            this.manager = manager;
             data = manager.PlayerData;
             baseCost = menu.baseCost;
         }

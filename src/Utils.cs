@@ -122,9 +122,8 @@ public static class Utils
     /// </summary>
     public static RigidbodyConstraints GetFlippedConstraints()
     {
-        RigidbodyConstraints flip = RigidbodyConstraints.FreezePositionZ |
-                                    RigidbodyConstraints.FreezeRotation;
-        return flip;
+        return RigidbodyConstraints.FreezePositionZ |
+               RigidbodyConstraints.FreezeRotation;
     }
 
     /// <summary>
@@ -132,9 +131,8 @@ public static class Utils
     /// </summary>
     public static RigidbodyConstraints GetNormalizedConstraints()
     {
-        RigidbodyConstraints flip = RigidbodyConstraints.FreezePositionY |
-                                    RigidbodyConstraints.FreezeRotation;
-        return flip;
+        return RigidbodyConstraints.FreezePositionY |
+               RigidbodyConstraints.FreezeRotation;
     }
 
     /// <summary>
