@@ -153,7 +153,7 @@ public static class HeightMapGenerator {
         foreach(List<Tile> wallRegion in wallRegions) {
             if(wallRegion.Count < wallTileTreshold) {
                 foreach(Tile tile in wallRegion) {
-                    map[tile.x, tile.y] = 0;
+                    map[tile.x, tile.y] = (int)TileType.RoomTile;
                 }
             }
         }
@@ -161,7 +161,7 @@ public static class HeightMapGenerator {
         foreach(List<Tile> roomRegion in roomRegions) {
             if(roomRegion.Count < roomTileTreshold) {
                 foreach(Tile tile in roomRegion) {
-                    map[tile.x, tile.y] = 1;
+                    map[tile.x, tile.y] = (int)TileType.WallTile;
                 }
             }
         }
